@@ -15,7 +15,7 @@ namespace ZaltaLio
         const int POWER_FORCE = 0x00001000;  // Preform action without notifying applications. If power state already satisfies request, no action occurs.
         [DllImport("coredll.dll", SetLastError = true)]
         static extern int SetSystemPowerState(string psState, int StateFlags, int Options);
-        private string AppPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\";
+        private string AppPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
         private string XMLPath;
         private string ViewLanguage;
         private string CabFile;
