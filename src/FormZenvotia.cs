@@ -43,7 +43,7 @@ namespace ZaltaLio
                 label1.Refresh();
                 // If the key is missing, rk is null and the exception is swallowed by the empty
                 // catch.
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey("\\Software\\Apps\\Zenvotia QiCControl", true);
+                RegistryKey rk = Registry.LocalMachine.OpenSubKey("Software\\Apps\\Zenvotia QiCControl", true);
                 rk.SetValue("Instl", 0, RegistryValueKind.DWord);
                 // This writes the value out before the later forced reset, which does not notify
                 // applications.
