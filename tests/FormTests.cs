@@ -166,7 +166,7 @@ namespace ZaltaLio.Tests
         }
 
         [Fact]
-        public void StartedOnUpgradeCabInstallsItTellsTheDisplayAndResets()
+        public async Task StartedOnUpgradeCabInstallsItTellsTheDisplayAndResets()
         {
             string folder = NewFolder();
             string cab = MakeCab(folder, "UPGRADE.CAB");
@@ -182,10 +182,10 @@ namespace ZaltaLio.Tests
                     return line;
                 });
                 // The program stays on its last message, so it is ended once the reset line came or time ran out.
-                reset.Wait(30000);
+                await Task.WhenAny(reset, Task.Delay(30000));
                 upgrader.Kill();
                 nextion.Kill();
-                Assert.Equal("SetSystemPowerState 0x00800000 0x00001000", reset.Result);
+                Assert.Equal("SetSystemPowerState 0x00800000 0x00001000", await reset);
                 Assert.Equal("textTitle.txt=\"Restarting\"\ntextDetail.txt=\"CAB Extracted\"\n", nextion.StandardOutput.ReadToEnd());
             }
             Assert.False(File.Exists(cab));
