@@ -68,6 +68,7 @@ namespace ZaltaLio
                 {
                     case XmlNodeType.Element:
                         while (XmlR.MoveToNextAttribute()) ;
+                        XmlR.MoveToElement();
                         CurrentName = XmlR.Name;
                         break;
                     case XmlNodeType.Text:
