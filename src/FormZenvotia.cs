@@ -60,42 +60,52 @@ namespace ZaltaLio
             string CurrentValue = "";
             int CurrentIndex = 0;
             XmlTextReader XmlR = new XmlTextReader(Filename);
-            // With no resolver, external DTDs and entities are not fetched.
-            XmlR.XmlResolver = null;
-            while (XmlR.Read())
+            try
             {
-                switch (XmlR.NodeType)
+                // With no resolver, external DTDs and entities are not fetched.
+                XmlR.XmlResolver = null;
+                while (XmlR.Read())
                 {
-                    case XmlNodeType.Element:
-                        while (XmlR.MoveToNextAttribute()) ;
-                        XmlR.MoveToElement();
-                        CurrentName = XmlR.Name;
-                        break;
-                    case XmlNodeType.Text:
-                        if (CurrentName == "NAME")
-                        {
-                            // The NAME text must be an integer from 0 to 9, or the store at the
-                            // closing OBJ tag throws.
-                            CurrentIndex = Convert.ToInt32(XmlR.Value);
-                        }
-                        else if (CurrentName == ViewLanguage)
-                        {
-                            CurrentValue = XmlR.Value;
-                        }
-                        break;
-                    case XmlNodeType.EndElement:
-                        if (XmlR.Name == "OBJ")
-                        {
-                            // If an OBJ has no element for ViewLanguage, it keeps the value from
-                            // the previous OBJ.
-                            LanguageString[CurrentIndex] = CurrentValue;
-                        }
-                        break;
-                    case XmlNodeType.Attribute:
-                        break;
+                    switch (XmlR.NodeType)
+                    {
+                        case XmlNodeType.Element:
+                            while (XmlR.MoveToNextAttribute()) ;
+                            XmlR.MoveToElement();
+                            CurrentName = XmlR.Name;
+                            break;
+                        case XmlNodeType.Text:
+                            if (CurrentName == "NAME")
+                            {
+                                // The NAME text must be an integer from 0 to 9, or the store at the
+                                // closing OBJ tag throws.
+                                CurrentIndex = Convert.ToInt32(XmlR.Value);
+                            }
+                            else if (CurrentName == ViewLanguage)
+                            {
+                                CurrentValue = XmlR.Value;
+                            }
+                            break;
+                        case XmlNodeType.EndElement:
+                            if (XmlR.Name == "OBJ")
+                            {
+                                // If an OBJ has no element for ViewLanguage, it keeps the value from
+                                // the previous OBJ.
+                                LanguageString[CurrentIndex] = CurrentValue;
+                            }
+                            break;
+                        case XmlNodeType.Attribute:
+                            break;
+                    }
                 }
             }
-            XmlR.Close();
+            catch
+            {
+                label1.Text = "Error: XML file :" + Filename;
+            }
+            finally
+            {
+                XmlR.Close();
+            }
         }
         private void LoadSettings(string fileName)
         {
